@@ -230,15 +230,15 @@ namespace DYMO.SDK
         {
             // Roll values go across as the same integers, so ESDKRollSelection numbers must equal
             // the library's roll values.
-            target.RollSelection = donor.RollSelection;
+            target.RollSelection = (ERollSelection)donor.RollSelection;
             target.Collate = donor.Collate;
             target.Copies = donor.Copies;
             target.IsDurable = donor.IsDurable;
             target.MaxLineSize = donor.MaxLineSize;
             target.Mirror = donor.Mirror;
-            target.PrintDensity = donor.PrintDensity;
-            target.PrinterModel = donor.PrinterModel;
-            target.PrintQuality = donor.PrintQuality;
+            target.PrintDensity = (EPrintDensity)donor.PrintDensity;
+            target.PrinterModel = (EPrinterModel)donor.PrinterModel;
+            target.PrintQuality = (EPrintQuality)donor.PrintQuality;
         }
 
         [ComVisible(true)]
