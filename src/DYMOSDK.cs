@@ -23,8 +23,8 @@ namespace DYMO.SDK
         private ILabel<ILayoutManager> _currentLabel = null;
         private IPrinter _currentPrinter = null;
         /// <summary>
-        /// Never assigned in the code shown, so GetCurrentPaperTray always reports the Auto value
-        /// of 2.
+        /// The roll that the last print used; GetCurrentPaperTray reports the Auto value of 2
+        /// until a print is sent.
         /// </summary>
         private ERollSelection _currentRollSelection = ERollSelection.Auto;
 
@@ -165,6 +165,7 @@ namespace DYMO.SDK
                     // every path once a printer was selected.
                     dymoPrinter.PrinterCommunication.Activate();
                     dymoPrinter.Print(_currentLabel, pParams);
+                    _currentRollSelection = pParams.RollSelection;
                     return true;
                 }
                 // False means no printer is selected; nothing is sent to a printer.
@@ -211,6 +212,7 @@ namespace DYMO.SDK
                     }
                     dymoPrinter.PrinterCommunication.Activate();
                     dymoPrinter.Print(_currentLabel, pParams);
+                    _currentRollSelection = pParams.RollSelection;
                     return true;
                 }
                 return false;
