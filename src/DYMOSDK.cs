@@ -55,6 +55,7 @@ namespace DYMO.SDK
                 Bitmap _imagelabelGenerated = DYMO.LabelAPI.BitmapFactory.Create(_currentLabel, Res, true).ToBitmap();
                 MemoryStream m = new MemoryStream();
                 _imagelabelGenerated.Save(m, System.Drawing.Imaging.ImageFormat.Png);
+                _imagelabelGenerated.Dispose();
                 m.Position = 0;
                 return (m);
             }
@@ -274,9 +275,10 @@ namespace DYMO.SDK
                     {
                         throw new DYMOInterfaceException(ERRORMESSAGEPREFIX + "SetField. Label Object " + selectedObject.Name + " is not a text, barcode or qr code object.");
                     }
+                    return true;
                 }
             }
-            return true;
+            return false;
         }
 
         /// <summary>

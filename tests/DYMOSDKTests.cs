@@ -94,7 +94,9 @@ namespace DYMO.SDK.Tests
         [Fact]
         public void SetsFields()
         {
+            Assert.False(_sdk.SetField("T", "x"));
             _sdk.LoadLabelByContent(Label);
+            Assert.False(_sdk.SetField("Unknown", "x"));
             _sdk.SelectPrinter("One");
             foreach (string name in new[] { "T", "B", "Q", "P", "U" })
                 Assert.True(_sdk.SetField(name, name + " new"));
