@@ -145,7 +145,7 @@ namespace DYMO.SDK
                 if (dymoPrinter != null)
                 {
                     PrintParameters pParams = new PrintParameters();
-                    pParams.PrintAnalytics = CreateDYMOPrintAnalytics(dymoPrinter); ;
+                    pParams.PrintAnalytics = CreateDYMOPrintAnalytics(dymoPrinter);
                     // Copies is passed on without any check for zero or negative values.
                     pParams.Copies = Copies;
                     // Any value outside Auto, Left and Right leaves the PrintParameters default
