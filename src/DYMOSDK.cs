@@ -34,9 +34,9 @@ namespace DYMO.SDK
         /// </summary>
         public DYMOSDK()
         {
-            var _deviceDiscoveryAgents = ServiceLocator.Instance.CreateMany<IDeviceDiscoveryAgent>();
+            var deviceDiscoveryAgents = ServiceLocator.Instance.CreateMany<IDeviceDiscoveryAgent>();
 
-            foreach (var deviceDiscovery in _deviceDiscoveryAgents)
+            foreach (var deviceDiscovery in deviceDiscoveryAgents)
             {
                 deviceDiscovery.Value.Start();
             }
@@ -48,16 +48,16 @@ namespace DYMO.SDK
         {
             try
             {
-                IScreenResolutionFactory serviceRes = ServiceLocator.Instance.CreateTypeFromInterface<IScreenResolutionFactory>();
-                IResolution Res = serviceRes.ScreenResolution;
+                IScreenResolutionFactory resolutionFactory = ServiceLocator.Instance.CreateTypeFromInterface<IScreenResolutionFactory>();
+                IResolution resolution = resolutionFactory.ScreenResolution;
                 // Renders at the screen resolution rather than the printer's, so the preview's
                 // pixel size depends on the display.
-                Bitmap _imagelabelGenerated = DYMO.LabelAPI.BitmapFactory.Create(_currentLabel, Res, true).ToBitmap();
-                MemoryStream m = new MemoryStream();
-                _imagelabelGenerated.Save(m, System.Drawing.Imaging.ImageFormat.Png);
-                _imagelabelGenerated.Dispose();
-                m.Position = 0;
-                return (m);
+                Bitmap labelImage = DYMO.LabelAPI.BitmapFactory.Create(_currentLabel, resolution, true).ToBitmap();
+                MemoryStream imageStream = new MemoryStream();
+                labelImage.Save(imageStream, System.Drawing.Imaging.ImageFormat.Png);
+                labelImage.Dispose();
+                imageStream.Position = 0;
+                return (imageStream);
             }
             catch (System.ArgumentException e)
             {
@@ -74,10 +74,10 @@ namespace DYMO.SDK
         [ComVisible(true)]
         public string GetCurrentPrinterName()
         {
-            string CurrentPrinterName = string.Empty;
+            string currentPrinterName = string.Empty;
             if (_currentPrinter != null)
-                CurrentPrinterName = _currentPrinter.Name;
-            return CurrentPrinterName;
+                currentPrinterName = _currentPrinter.Name;
+            return currentPrinterName;
         }
 
         [ComVisible(true)]
