@@ -52,9 +52,9 @@ namespace DYMO.SDK
                 IResolution resolution = resolutionFactory.ScreenResolution;
                 // Renders at the screen resolution rather than the printer's, so the preview's
                 // pixel size depends on the display.
-                Bitmap labelImage = DYMO.LabelAPI.BitmapFactory.Create(_currentLabel, resolution, true).ToBitmap();
+                Bitmap labelImage = BitmapFactory.Create(_currentLabel, resolution, true).ToBitmap();
                 MemoryStream imageStream = new MemoryStream();
-                labelImage.Save(imageStream, System.Drawing.Imaging.ImageFormat.Png);
+                labelImage.Save(imageStream, ImageFormat.Png);
                 labelImage.Dispose();
                 imageStream.Position = 0;
                 return (imageStream);
@@ -68,7 +68,7 @@ namespace DYMO.SDK
         [ComVisible(true)]
         public string[] GetDymoPrinters()
         {
-            return DYMO.LabelAPI.PrinterFactory.Instance.Printers.Select(u => u.Name).ToArray<string>();
+            return PrinterFactory.Instance.Printers.Select(u => u.Name).ToArray<string>();
         }
 
         [ComVisible(true)]
@@ -267,10 +267,7 @@ namespace DYMO.SDK
                     else if (selectedObject is IBarcodeObject)
                         (selectedObject as IBarcodeObject).Data = TextValue;
                     else if (selectedObject is IQRCodeObject)
-                    {
-                        IQRCodeObject qrCodeObject = selectedObject as IQRCodeObject;
-                        SetQRCodeField(qrCodeObject, TextValue);
-                    }
+                        SetQRCodeField(selectedObject as IQRCodeObject, TextValue);
                     else
                     {
                         throw new DYMOInterfaceException(ERRORMESSAGEPREFIX + "SetField. Label Object " + selectedObject.Name + " is not a text, barcode or qr code object.");
@@ -289,17 +286,17 @@ namespace DYMO.SDK
         {
             if (qrCodeObject.QRDataType == EQRCodeType.PlainText)
             {
-                ((DYMO.LabelAPI.TextDataHolder)qrCodeObject.DataHolder).Value = TextValue;
+                ((TextDataHolder)qrCodeObject.DataHolder).Value = TextValue;
                 return;
             }
             if (qrCodeObject.QRDataType == EQRCodeType.PhoneNumber)
             {
-                ((DYMO.LabelAPI.PhoneNumberDataHolder)qrCodeObject.DataHolder).PhoneNumber = TextValue;
+                ((PhoneNumberDataHolder)qrCodeObject.DataHolder).PhoneNumber = TextValue;
                 return;
             }
             if (qrCodeObject.QRDataType == EQRCodeType.Url)
             {
-                ((DYMO.LabelAPI.WebAddressDataHolder)qrCodeObject.DataHolder).Address = TextValue;
+                ((WebAddressDataHolder)qrCodeObject.DataHolder).Address = TextValue;
                 return;
             }
             throw new DYMOInterfaceException(ERRORMESSAGEPREFIX + "SetField. Label Object " + qrCodeObject.Name + " is an qr code object not of type whose type is not text, phone number or web address.");
